@@ -373,8 +373,7 @@ namespace CuboidsEffect
         {
             // The seed combines the per-instance tick count, the Reseed value in bits 16 and up,
             // and the rectangle origin.
-            if (RandomNumber == null)
-                RandomNumber = new System.Random(instanceSeed ^ (randomSeed << 16) ^ (rect.X << 8) ^ rect.Y);
+            RandomNumber = new System.Random(instanceSeed ^ (randomSeed << 16) ^ (rect.X << 8) ^ rect.Y);
 
             Rectangle ROI = EnvironmentParameters.GetSelection(src.Bounds).GetBoundsInt();
             int top = ROI.Top;
