@@ -60,7 +60,6 @@ namespace PaintDotNet.Effects
             Name = name;
             Image = image;
             SubMenuName = subMenuName;
-            EffectFlags = flags;
         }
 
         public string Name { get; }
@@ -68,8 +67,6 @@ namespace PaintDotNet.Effects
         public Image Image { get; }
 
         public string SubMenuName { get; }
-
-        public EffectFlags EffectFlags { get; }
 
         public EffectEnvironmentParameters EnvironmentParameters { get; set; }
 
