@@ -50,8 +50,9 @@ namespace Cuboids.Tests
         public void DrawsBoxesWithGapsInsideTheSelectionOnly()
         {
             Color picture = Color.FromArgb(255, 90, 140, 200);
-            Color[] all = Pixels(Render(picture, Grid), new Rectangle(0, 0, 80, 80));
-            Color[] inside = Pixels(Render(picture, Grid), Selection);
+            Surface dest = Render(picture, Grid);
+            Color[] all = Pixels(dest, new Rectangle(0, 0, 80, 80));
+            Color[] inside = Pixels(dest, Selection);
 
             Assert.All(all.Where((c, i) => !Selection.Contains(i % 80, i / 80)), c => Assert.Equal(picture, c));
             Assert.Contains(inside, c => c.A == 0);
@@ -97,13 +98,13 @@ namespace Cuboids.Tests
         public void FaceOpacityZeroDrawsOnlyTheOutlines()
         {
             (Names, object) parallelNadir = (Names.Nadir, Pair.Create(0.0, 2.0));
-            Color[] outlines = Pixels(Render(Color.Gray, Grid.Concat(new[] { parallelNadir, (Names.Trans, (object)0) }).ToArray()), Selection);
+            Surface outlines = Render(Color.Gray, Grid.Concat(new[] { parallelNadir, (Names.Trans, (object)0) }).ToArray());
 
             // The top face of the box at (32, 32) leans 6 pixels up, to rows 20..32, and (32, 23) lies on no edge.
             Rectangle topFace = new Rectangle(32, 23, 1, 1);
-            Assert.Equal(0, Pixels(Render(Color.Gray, Grid.Concat(new[] { parallelNadir, (Names.Trans, (object)0) }).ToArray()), topFace)[0].A);
+            Assert.Equal(0, Pixels(outlines, topFace)[0].A);
             Assert.Equal(255, Pixels(Render(Color.Gray, Grid.Concat(new[] { parallelNadir }).ToArray()), topFace)[0].A);
-            Assert.Contains(outlines, c => c.A == 255);
+            Assert.Contains(Pixels(outlines, Selection), c => c.A == 255);
         }
 
         [Fact]
