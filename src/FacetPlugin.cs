@@ -820,13 +820,14 @@ namespace CuboidsEffect
                     }
 
 
-                    // A Graphics object is made and disposed for each box. Antialiasing smooths
-                    // the face edges.
-                    using (Graphics g = new RenderArgs(dest).Graphics)
+                    // Render args and their Graphics are made and disposed for each box.
+                    // Antialiasing smooths the face edges.
+                    using (RenderArgs args = new RenderArgs(dest))
+                    using (Graphics g = args.Graphics)
                     {
                         // Drawing is clipped to the rectangle that was cleared, so boxes near the
                         // edge are cut there.
-                        g.Clip = new Region(rect);
+                        g.SetClip(rect);
                         g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
 
 //underside square

@@ -247,7 +247,7 @@ namespace PaintDotNet
         }
     }
 
-    public sealed class RenderArgs
+    public sealed class RenderArgs : IDisposable
     {
         private Graphics graphics;
 
@@ -261,6 +261,12 @@ namespace PaintDotNet
         public Graphics Graphics
         {
             get { return graphics ?? (graphics = Graphics.FromImage(Surface.CreateAliasedBitmap())); }
+        }
+
+        // The bitmap belongs to the surface, so only the Graphics is released here.
+        public void Dispose()
+        {
+            graphics?.Dispose();
         }
     }
 
