@@ -837,9 +837,10 @@ namespace CuboidsEffect
                             path.AddLines(poly);
                             path.CloseFigure();
                             using (SolidBrush brush = new SolidBrush((Color)imgcolofill))
+                            using (Pen pen = new Pen((Color)imgcolo))
                             {
                                 g.FillPath(brush, path);
-                                g.DrawPath(new Pen((Color)imgcolo), path);
+                                g.DrawPath(pen, path);
 
                             }
                         }
@@ -859,9 +860,10 @@ namespace CuboidsEffect
                                     path.AddLines(polyr);
                                     path.CloseFigure();
                                     using (SolidBrush brush = new SolidBrush((Color)t2l1fill))
+                                    using (Pen pen = new Pen((Color)t2l1col))
                                     {
                                         g.FillPath(brush, path);
-                                        g.DrawPath(new Pen((Color)t2l1col), path);
+                                        g.DrawPath(pen, path);
                                     }
                                 }
                                 using (System.Drawing.Drawing2D.GraphicsPath path = new System.Drawing.Drawing2D.GraphicsPath())
@@ -871,9 +873,10 @@ namespace CuboidsEffect
                                     path.AddLines(polyt);
                                     path.CloseFigure();
                                     using (SolidBrush brush = new SolidBrush((Color)l3fill))
+                                    using (Pen pen = new Pen((Color)l3col))
                                     {
                                         g.FillPath(brush, path);
-                                        g.DrawPath(new Pen((Color)l3col), path);
+                                        g.DrawPath(pen, path);
                                     }
                                 }
                                 using (System.Drawing.Drawing2D.GraphicsPath path = new System.Drawing.Drawing2D.GraphicsPath())
@@ -883,9 +886,10 @@ namespace CuboidsEffect
                                     path.AddLines(polyl);
                                     path.CloseFigure();
                                     using (SolidBrush brush = new SolidBrush((Color)l4fill))
+                                    using (Pen pen = new Pen((Color)l4col))
                                     {
                                         g.FillPath(brush, path);
-                                        g.DrawPath(new Pen((Color)l4col), path);
+                                        g.DrawPath(pen, path);
                                     }
                                 }
                                 using (System.Drawing.Drawing2D.GraphicsPath path = new System.Drawing.Drawing2D.GraphicsPath())
@@ -895,9 +899,10 @@ namespace CuboidsEffect
                                     path.AddLines(polyb);
                                     path.CloseFigure();
                                     using (SolidBrush brush = new SolidBrush((Color)l5fill))
+                                    using (Pen pen = new Pen((Color)l5col))
                                     {
                                         g.FillPath(brush, path);
-                                        g.DrawPath(new Pen((Color)l5col), path);
+                                        g.DrawPath(pen, path);
                                     }
                                 }
                                 break;
@@ -909,9 +914,10 @@ namespace CuboidsEffect
                                     path.AddLines(polyl);
                                     path.CloseFigure();
                                     using (SolidBrush brush = new SolidBrush((Color)l4fill))
+                                    using (Pen pen = new Pen((Color)l4col))
                                     {
                                         g.FillPath(brush, path);
-                                        g.DrawPath(new Pen((Color)l4col), path);
+                                        g.DrawPath(pen, path);
                                     }
                                 }
                                 using (System.Drawing.Drawing2D.GraphicsPath path = new System.Drawing.Drawing2D.GraphicsPath())
@@ -921,9 +927,10 @@ namespace CuboidsEffect
                                     path.AddLines(polyt);
                                     path.CloseFigure();
                                     using (SolidBrush brush = new SolidBrush((Color)l3fill))
+                                    using (Pen pen = new Pen((Color)l3col))
                                     {
                                         g.FillPath(brush, path);
-                                        g.DrawPath(new Pen((Color)l3col), path);
+                                        g.DrawPath(pen, path);
                                     }
                                 }
                                 using (System.Drawing.Drawing2D.GraphicsPath path = new System.Drawing.Drawing2D.GraphicsPath())
@@ -933,9 +940,10 @@ namespace CuboidsEffect
                                     path.AddLines(polyr);
                                     path.CloseFigure();
                                     using (SolidBrush brush = new SolidBrush((Color)t2l1fill))
+                                    using (Pen pen = new Pen((Color)t2l1col))
                                     {
                                         g.FillPath(brush, path);
-                                        g.DrawPath(new Pen((Color)t2l1col), path);
+                                        g.DrawPath(pen, path);
                                     }
                                 }
                                 using (System.Drawing.Drawing2D.GraphicsPath path = new System.Drawing.Drawing2D.GraphicsPath())
@@ -945,9 +953,10 @@ namespace CuboidsEffect
                                     path.AddLines(polyb);
                                     path.CloseFigure();
                                     using (SolidBrush brush = new SolidBrush((Color)l5fill))
+                                    using (Pen pen = new Pen((Color)l5col))
                                     {
                                         g.FillPath(brush, path);
-                                        g.DrawPath(new Pen((Color)l5col), path);
+                                        g.DrawPath(pen, path);
                                     }
                                 }
                                 break;
@@ -959,9 +968,10 @@ namespace CuboidsEffect
                                     path.AddLines(polyl);
                                     path.CloseFigure();
                                     using (SolidBrush brush = new SolidBrush((Color)l4fill))
+                                    using (Pen pen = new Pen((Color)l4col))
                                     {
                                         g.FillPath(brush, path);
-                                        g.DrawPath(new Pen((Color)l4col), path);
+                                        g.DrawPath(pen, path);
                                     }
                                 }
                                 using (System.Drawing.Drawing2D.GraphicsPath path = new System.Drawing.Drawing2D.GraphicsPath())
@@ -971,9 +981,10 @@ namespace CuboidsEffect
                                     path.AddLines(polyb);
                                     path.CloseFigure();
                                     using (SolidBrush brush = new SolidBrush((Color)l5fill))
+                                    using (Pen pen = new Pen((Color)l5col))
                                     {
                                         g.FillPath(brush, path);
-                                        g.DrawPath(new Pen((Color)l5col), path);
+                                        g.DrawPath(pen, path);
                                     }
                                 }
                                 using (System.Drawing.Drawing2D.GraphicsPath path = new System.Drawing.Drawing2D.GraphicsPath())
@@ -983,9 +994,10 @@ namespace CuboidsEffect
                                     path.AddLines(polyr);
                                     path.CloseFigure();
                                     using (SolidBrush brush = new SolidBrush((Color)t2l1fill))
+                                    using (Pen pen = new Pen((Color)t2l1col))
                                     {
                                         g.FillPath(brush, path);
-                                        g.DrawPath(new Pen((Color)t2l1col), path);
+                                        g.DrawPath(pen, path);
                                     }
                                 }
                                 using (System.Drawing.Drawing2D.GraphicsPath path = new System.Drawing.Drawing2D.GraphicsPath())
@@ -995,9 +1007,10 @@ namespace CuboidsEffect
                                     path.AddLines(polyt);
                                     path.CloseFigure();
                                     using (SolidBrush brush = new SolidBrush((Color)l3fill))
+                                    using (Pen pen = new Pen((Color)l3col))
                                     {
                                         g.FillPath(brush, path);
-                                        g.DrawPath(new Pen((Color)l3col), path);
+                                        g.DrawPath(pen, path);
                                     }
                                 }
                                 break;
@@ -1009,9 +1022,10 @@ namespace CuboidsEffect
                                     path.AddLines(polyr);
                                     path.CloseFigure();
                                     using (SolidBrush brush = new SolidBrush((Color)t2l1fill))
+                                    using (Pen pen = new Pen((Color)t2l1col))
                                     {
                                         g.FillPath(brush, path);
-                                        g.DrawPath(new Pen((Color)t2l1col), path);
+                                        g.DrawPath(pen, path);
                                     }
                                 }
                                 using (System.Drawing.Drawing2D.GraphicsPath path = new System.Drawing.Drawing2D.GraphicsPath())
@@ -1021,9 +1035,10 @@ namespace CuboidsEffect
                                     path.AddLines(polyb);
                                     path.CloseFigure();
                                     using (SolidBrush brush = new SolidBrush((Color)l5fill))
+                                    using (Pen pen = new Pen((Color)l5col))
                                     {
                                         g.FillPath(brush, path);
-                                        g.DrawPath(new Pen((Color)l5col), path);
+                                        g.DrawPath(pen, path);
                                     }
                                 }
                                 using (System.Drawing.Drawing2D.GraphicsPath path = new System.Drawing.Drawing2D.GraphicsPath())
@@ -1033,9 +1048,10 @@ namespace CuboidsEffect
                                     path.AddLines(polyl);
                                     path.CloseFigure();
                                     using (SolidBrush brush = new SolidBrush((Color)l4fill))
+                                    using (Pen pen = new Pen((Color)l4col))
                                     {
                                         g.FillPath(brush, path);
-                                        g.DrawPath(new Pen((Color)l4col), path);
+                                        g.DrawPath(pen, path);
                                     }
                                 }
                                 using (System.Drawing.Drawing2D.GraphicsPath path = new System.Drawing.Drawing2D.GraphicsPath())
@@ -1045,9 +1061,10 @@ namespace CuboidsEffect
                                     path.AddLines(polyt);
                                     path.CloseFigure();
                                     using (SolidBrush brush = new SolidBrush((Color)l3fill))
+                                    using (Pen pen = new Pen((Color)l3col))
                                     {
                                         g.FillPath(brush, path);
-                                        g.DrawPath(new Pen((Color)l3col), path);
+                                        g.DrawPath(pen, path);
                                     }
                                 }
                                 break;
@@ -1060,9 +1077,10 @@ namespace CuboidsEffect
                             path.AddLines(polyc);
                             path.CloseFigure();
                             using (SolidBrush brush = new SolidBrush((Color)t2l2fill))
+                            using (Pen pen = new Pen((Color)t2l2col))
                             {
                                 g.FillPath(brush, path);
-                                g.DrawPath(new Pen((Color)t2l2col), path);
+                                g.DrawPath(pen, path);
 
                             }
                         }
