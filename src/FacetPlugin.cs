@@ -358,7 +358,7 @@ namespace CuboidsEffect
         {
             double pie = Math.PI;
             double halfpi = pie / 2;
-            byte c = (byte)127;
+            byte c = 127;
             byte b = (byte)(c + c * Math.Cos(langle));
             byte g = (byte)(c + c * Math.Cos(langle + halfpi));
             byte r = (byte)(c + c * Math.Cos(langle + pie));
@@ -629,7 +629,7 @@ namespace CuboidsEffect
                     {
                         if ((ctr.Y >= top) && (ctr.Y < bottom))
                         {
-                            ImgCol = (ColorBgra)src.GetBilinearSampleClamped(ctr.X, ctr.Y);
+                            ImgCol = src.GetBilinearSampleClamped(ctr.X, ctr.Y);
                             // Brightness 0..1 is scaled by pixel alpha, and the height becomes up
                             // to twice the default. Opaque mid grey (128,128,128) gives 0.502,
                             // about the default height, and white gives double. Centres outside
@@ -651,7 +651,7 @@ namespace CuboidsEffect
                 
 //polyc - corners projected away from the nadir
 
-                double l1a = Math.Atan2((double)(poly[0].Y - nd.Y),(double)(poly[0].X - nd.X));
+                double l1a = Math.Atan2(poly[0].Y - nd.Y,poly[0].X - nd.X);
  
          
                 double l1r = Math.Sqrt((poly[0].X - nd.X) * (poly[0].X - nd.X) + (poly[0].Y - nd.Y) * (poly[0].Y - nd.Y));
@@ -664,7 +664,7 @@ namespace CuboidsEffect
                 double lr1 = l1r / maxdist * lheightA;
 
 
-                 double l2a = Math.Atan2((double)(poly[1].Y - nd.Y),(double)(poly[1].X - nd.X));
+                 double l2a = Math.Atan2(poly[1].Y - nd.Y,poly[1].X - nd.X);
   
                  double l2r =Math.Sqrt((poly[1].X - nd.X) * (poly[1].X - nd.X) + (poly[1].Y - nd.Y) * (poly[1].Y - nd.Y)); 
      
@@ -672,7 +672,7 @@ namespace CuboidsEffect
                  double lr2 = l2r / maxdist * lheightA;
 
             
-                 double l3a = Math.Atan2((double)(poly[2].Y - nd.Y),(double)(poly[2].X - nd.X));
+                 double l3a = Math.Atan2(poly[2].Y - nd.Y,poly[2].X - nd.X);
   
                  double l3r = Math.Sqrt((poly[2].X - nd.X) * (poly[2].X - nd.X) + (poly[2].Y - nd.Y) * (poly[2].Y - nd.Y));
                 
@@ -680,7 +680,7 @@ namespace CuboidsEffect
                  double lr3 = l3r / maxdist * lheightA;
 
 
-                 double l4a = Math.Atan2((double)(poly[3].Y - nd.Y),(double)(poly[3].X - nd.X));
+                 double l4a = Math.Atan2(poly[3].Y - nd.Y,poly[3].X - nd.X);
    
                  double l4r =Math.Sqrt((poly[3].X - nd.X) * (poly[3].X - nd.X) + (poly[3].Y - nd.Y) * (poly[3].Y - nd.Y)); 
      
@@ -689,7 +689,7 @@ namespace CuboidsEffect
 
                  // The angle from the nadir point to the selection centre, used only in parallel
                  // mode.
-                 double ca = Math.Atan2((double)(cb.Y - nd.Y),(double)(cb.X - nd.X));
+                 double ca = Math.Atan2(cb.Y - nd.Y,cb.X - nd.X);
    
            
 
@@ -733,12 +733,12 @@ namespace CuboidsEffect
                     {
                     // The angle is measured from this box's centre toward the light point, so
                     // shading changes across the picture.
-                    ldata = Math.Atan2((double)(lg.Y - ctr.Y), (double)(lg.X - ctr.X)); //angle
+                    ldata = Math.Atan2(lg.Y - ctr.Y, lg.X - ctr.X); //angle
                     ldata = ldata + Math.PI / 2;
                     }
 
 
-                    ImgCol = (ColorBgra)src.GetBilinearSampleClamped(ctr.X, ctr.Y);
+                    ImgCol = src.GetBilinearSampleClamped(ctr.X, ctr.Y);
 
                     // A box is never more opaque than the picture pixel under its centre. A fully
                     // transparent pixel gives an invisible box whatever Face opacity is.
@@ -760,7 +760,7 @@ namespace CuboidsEffect
                     // Scaling by 1.5 and clamping keeps the top face light without wrapping past
                     // 255.
                     byte highcoltmp = Int32Util.ClampToByte((int)(ImgColorTint * 1.5));
-                    l2col = ColorBgra.FromBgra((byte)highcoltmp, (byte)highcoltmp, (byte)highcoltmp, tcomponent);
+                    l2col = ColorBgra.FromBgra(highcoltmp, highcoltmp, highcoltmp, tcomponent);
 
 
                     // The sign of Shading chooses the blend and its magnitude sets the strength.
