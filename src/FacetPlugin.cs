@@ -611,14 +611,10 @@ namespace CuboidsEffect
                 float cubeh2 =(float)((cubelhigh * iwtratrat) + (cubelhigh * (2.0f - cubrand3)*wtratrat));
 
 //poly - 4 corner locations	
-                PointF polytl = new PointF((ctr.X + cubeh1), (ctr.Y - cubeh2));
-                poly[0] = polytl; 
-                PointF poltl =  new PointF((ctr.X - cubeh1), (ctr.Y - cubeh2));
-                poly[1] = poltl;
-                PointF polbr =  new PointF((ctr.X - cubeh1), (ctr.Y + cubeh2));
-                poly[2] = polbr;
-                PointF polbl =  new PointF((ctr.X + cubeh1), (ctr.Y + cubeh2));
-                poly[3] = polbl;
+                poly[0] = new PointF((ctr.X + cubeh1), (ctr.Y - cubeh2));
+                poly[1] = new PointF((ctr.X - cubeh1), (ctr.Y - cubeh2));
+                poly[2] = new PointF((ctr.X - cubeh1), (ctr.Y + cubeh2));
+                poly[3] = new PointF((ctr.X + cubeh1), (ctr.Y + cubeh2));
 
                 // The default height is the mean of the two half-sizes.
                 double unitz = ((cubeh1 + cubeh2) / 2);
@@ -710,17 +706,13 @@ namespace CuboidsEffect
                 lr4 = lheightA;
             }
 
-                 PointF polycTL = new PointF((float) (poly[0].X + (Math.Abs(lr1) * Math.Cos(l1a))), (float)((float)poly[0].Y + (Math.Abs(lr1) * Math.Sin(l1a))));
-                 polyc[0] = polycTL;
+                 polyc[0] = new PointF((float) (poly[0].X + (Math.Abs(lr1) * Math.Cos(l1a))), (float)(poly[0].Y + (Math.Abs(lr1) * Math.Sin(l1a))));
 
-                 PointF polycTR = new PointF((float) (poly[1].X + (Math.Abs(lr2)) * Math.Cos(l2a)), (float)((float) poly[1].Y +(Math.Abs(lr2)) * Math.Sin(l2a)));
-                 polyc[1] = polycTR;
+                 polyc[1] = new PointF((float) (poly[1].X + (Math.Abs(lr2)) * Math.Cos(l2a)), (float)(poly[1].Y +(Math.Abs(lr2)) * Math.Sin(l2a)));
                  
-                 PointF polycBR = new PointF((float) (poly[2].X + (Math.Abs(lr3)) * Math.Cos(l3a)), (float)((float) poly[2].Y +(Math.Abs(lr3)) * Math.Sin(l3a)));
-                 polyc[2] = polycBR;
+                 polyc[2] = new PointF((float) (poly[2].X + (Math.Abs(lr3)) * Math.Cos(l3a)), (float)(poly[2].Y +(Math.Abs(lr3)) * Math.Sin(l3a)));
                  
-                 PointF polycBL = new PointF((float) (poly[3].X + (Math.Abs(lr4)) * Math.Cos(l4a)), (float)((float) poly[3].Y +(Math.Abs(lr4)) * Math.Sin(l4a)));
-                 polyc[3] = polycBL;
+                 polyc[3] = new PointF((float) (poly[3].X + (Math.Abs(lr4)) * Math.Cos(l4a)), (float)(poly[3].Y +(Math.Abs(lr4)) * Math.Sin(l4a)));
 
 
 // cube1
